@@ -41,12 +41,17 @@ static uint32_t check_device(uint32_t device_id)
     return device_id < DEVICE_COUNT ? RETURN_SUCCESS : ERROR_NO_THIS_DEVICE;
 }
 
-static uint32_t check_file_name(const char *name)
+/* The checks and the fopen that saving and loading share. */
+static uint32_t open_file(uint32_t device_id, const char *name, const char *mode, FILE **file)
 {
+    uint32_t result = check_device(device_id);
+    if (result != RETURN_SUCCESS)
+        return result;
     size_t length = strlen(name), extension = strlen(FILE_EXTENSION);
     if (length < extension || strcmp(name + length - extension, FILE_EXTENSION) != 0)
         return ERROR_INPUT_FILENAME_EXTENSION;
-    return RETURN_SUCCESS;
+    *file = fopen(name, mode);
+    return *file == NULL ? ERROR_FILE_OPEN : RETURN_SUCCESS;
 }
 
 static uint32_t get_version(uint32_t device_id, uint32_t *version, uint32_t value)
@@ -145,14 +150,10 @@ uint32_t NSK_ReadDataFromRam(uint32_t device_id, uint32_t offset, uint32_t lengt
 
 uint32_t NSK_SaveDeviceDataToFile(uint32_t device_id, const char *save_file)
 {
-    uint32_t result = check_device(device_id);
-    if (result == RETURN_SUCCESS)
-        result = check_file_name(save_file);
+    FILE *file;
+    uint32_t result = open_file(device_id, save_file, "wb", &file);
     if (result != RETURN_SUCCESS)
         return result;
-    FILE *file = fopen(save_file, "wb");
-    if (file == NULL)
-        return ERROR_FILE_OPEN;
     fwrite(ram[device_id], 1, RAM_SIZE, file);
     fclose(file);
     return RETURN_SUCCESS;
@@ -160,14 +161,10 @@ uint32_t NSK_SaveDeviceDataToFile(uint32_t device_id, const char *save_file)
 
 uint32_t NSK_LoadFileToDeviceData(uint32_t device_id, const char *load_file)
 {
-    uint32_t result = check_device(device_id);
-    if (result == RETURN_SUCCESS)
-        result = check_file_name(load_file);
+    FILE *file;
+    uint32_t result = open_file(device_id, load_file, "rb", &file);
     if (result != RETURN_SUCCESS)
         return result;
-    FILE *file = fopen(load_file, "rb");
-    if (file == NULL)
-        return ERROR_FILE_OPEN;
     fread(ram[device_id], 1, RAM_SIZE, file);
     fclose(file);
     return RETURN_SUCCESS;
