@@ -33,7 +33,7 @@ static const uint8_t bus_numbers[DEVICE_COUNT] = { 3, 4 };
 static uint8_t ram[DEVICE_COUNT][RAM_SIZE];
 static int initialised;
 
-/* The check every call but NSK_DeviceInit and NSK_DeviceClose starts with. */
+/* The check every call that takes a Device_Id starts with. */
 static uint32_t check_device(uint32_t device_id)
 {
     if (!initialised)
